@@ -9,6 +9,8 @@ public class CustomDataClient : MonoBehaviour {
 	Socket socket;
 	Thread sendThread;
 	public bool isInited = false;
+	public string address = "192.168.1.1";
+	public int port = 5013;
 	// Use this for initialization
 	void Start () {
 	}
@@ -25,7 +27,7 @@ public class CustomDataClient : MonoBehaviour {
 	/// </summary>
 	public void InitSocket()
 	{
-		endPoint=new IPEndPoint(IPAddress.Parse("192.168.1.1"),5013);//建立端口对象
+		endPoint=new IPEndPoint(IPAddress.Parse(address),port);//建立端口对象
 		socket=new Socket(AddressFamily.InterNetwork,SocketType.Dgram,ProtocolType.Udp);//建立套借字对象
 		isInited = true;
 	}

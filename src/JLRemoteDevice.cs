@@ -460,4 +460,40 @@ public class JLRemoteDevice : MonoBehaviour
 	{
 		return JLBridge.IsSilence();
 	}
+
+	#region native messages
+	public void OnConnected(string msg)
+	{
+		Debug.Log("OnConnected");
+		isConnected = true;
+		onConnect.Invoke();
+	}
+
+	public void OnReceive(string msg)
+	{
+		JLMessage message = new JLMessage(msg);
+		onReceive.Invoke(message);
+		Finished callback;
+		if (callbacks.TryGetValue(message.name, out callback) && callback != null)
+		{
+			callback(message);
+		}
+	}
+
+	public void OnError(string error)
+	{
+		onError.Invoke(error);
+	}
+
+	public void OnDisconnected(string msg)
+	{
+		isConnected = false;
+		onConnectionBroken.Invoke();
+	}
+
+	public void OnTakePhoto(string path)
+	{
+		onTakePhoto.Invoke();
+	}
+	#endregion
 }

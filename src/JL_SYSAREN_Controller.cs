@@ -149,6 +149,7 @@ public class JL_SYSAREN_Controller : ProtocolController {
 	// Use this for initialization
 	void Start() {
 		Umeng.GA.StartLevel("VGA模式");
+		SetupPocketSphinx();
 
 		remoteDevice = JLRemoteDevice.GetInstance();
 		protocol = SYSAREN_Protocol.Instance;
@@ -538,6 +539,8 @@ public class JL_SYSAREN_Controller : ProtocolController {
     }
 
     public override void Land() {
+		base.Land();
+        AddFlag(SYSAREN_Protocol.FLAG_LAND_OR_TAKE_OFF);
     }
 
     public override void TurnOut() {
