@@ -74,7 +74,7 @@ namespace UnityEngine
 			{
 				p.y = 0;
 				Vector3 impact = -velocity;
-				if (velocity.y < 0) velocity.y = 0;
+				velocity = Vector3.zero;
 				transform.position = p;
 				if (!grounded)
 				{
