@@ -91,6 +91,11 @@ public sealed class Host : IDisposable
 				foreach (Text t in UnityEngine.Object.FindObjectsOfType<Text>()) output += t.name + ": " + t.text + "\n";
 				break;
 			case "card": JLBridge.SetSDCardState(w[1] == "online" ? JLCommon.ARGS_SDCARD_ONLINE : w[1] == "offline" ? JLCommon.ARGS_SDCARD_OFFLINE : JLCommon.ARGS_SDCARD_ERROR); break;
+			case "camera":
+				if (w[1] == "taken") JLBridge.takenByAnotherPhone = true;
+				else if (w[1] == "unknown") JLBridge.key1 = 0x00;
+				else return "unknown action camera " + w[1] + "\n";
+				break;
 			case "streamend": UnityEngine.Object.FindObjectsOfType<IjkPlayer>()[0].EndStream(); break;
 			default: return "unknown action " + w[0] + "\n";
 		}

@@ -5,6 +5,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Threading;
 using System.Threading.Tasks;
 using UnityEngine;
 
@@ -12,6 +13,8 @@ public static class JLBridge
 {
 	public static string ssidPrefix = "wifi_camera";
 	public static int connectTimeoutMs = 3000;
+	/// <summary>Real time the SDK takes to save a photo before it signals it.</summary>
+	const int photoMs = 30;
 	public static bool takenByAnotherPhone;
 	/// <summary>The keys of a genuine camera; other keys answer the device check wrongly.</summary>
 	public static byte key1 = 0x13, key2 = 0x51;
@@ -63,8 +66,10 @@ public static class JLBridge
 	public static void SetSDCardState(string state)
 	{
 		sdCardState = state;
-		if (state != JLCommon.ARGS_SDCARD_ONLINE) sdRecording = false;
+		bool stopped = sdRecording && state != JLCommon.ARGS_SDCARD_ONLINE;
+		if (stopped) sdRecording = false;
 		if (connected) Reply(JLCommon.CMD_SDCARD_STATE, state);
+		if (connected && stopped) Reply(JLCommon.CMD_GET_RECORDING_STATUS, "0");
 	}
 
 	static string[] StreamStatus()
@@ -187,11 +192,15 @@ public static class JLBridge
 	public static int GetImageWidth() { return size == JLCommon.ARGS_RT_STREAM_720P ? 1280 : 640; }
 	public static int GetImageHeight() { return size == JLCommon.ARGS_RT_STREAM_720P ? 720 : 480; }
 
-	/// <summary>Saves the current frame as a placeholder image, then tells the app.</summary>
+	/// <summary>Saves the current frame as a placeholder image, then tells the app, photoMs later.</summary>
 	public static void TakePhoto(string path)
 	{
-		File.WriteAllBytes(path, new byte[] { 0xFF, 0xD8, 0xFF, 0xD9 });
-		Post("OnTakePhoto", path);
+		new Thread(() =>
+		{
+			Thread.Sleep(photoMs);
+			File.WriteAllBytes(path, new byte[] { 0xFF, 0xD8, 0xFF, 0xD9 });
+			Post("OnTakePhoto", path);
+		}) { IsBackground = true }.Start();
 	}
 
 	public static void StartNoCardRecord(string path, string fileName, int frameRate, int width, int height, int intervalTime)

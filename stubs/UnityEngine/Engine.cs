@@ -91,7 +91,7 @@ namespace UnityEngine
 				pendingScene = null;
 				LoadScene(name);
 			}
-			while (nativeMessages.TryDequeue(out string[] m))
+			for (int count = nativeMessages.Count; count > 0 && nativeMessages.TryDequeue(out string[] m); count--)
 			{
 				GameObject target = GameObject.Find(m[0]);
 				if (target) target.SendMessage(m[1], m[2]);
