@@ -22,7 +22,11 @@ public class PocketSphinxPlugin
 		return instance;
 	}
 
-	public void registerUnity(string gameObjectName) { unityObject = gameObjectName; }
+	public void registerUnity(string gameObjectName)
+	{
+		unityObject = gameObjectName;
+		listening = false;
+	}
 
 	public void runRecognizerSetup(string languageModel)
 	{
