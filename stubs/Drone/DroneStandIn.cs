@@ -35,6 +35,7 @@ namespace StandInDrone
 		readonly List<HttpListenerContext> held = new List<HttpListenerContext>();
 		readonly MemoryStream firmware = new MemoryStream();
 		DateTime burnStart = DateTime.MaxValue;
+		volatile bool closed;
 
 		public int UdpPort { get; private set; }
 		public int HttpPort { get; private set; }
@@ -80,7 +81,9 @@ namespace StandInDrone
 			{
 				while (true)
 				{
-					string text = Encoding.ASCII.GetString(udp.Receive(ref from));
+					byte[] datagram = udp.Receive(ref from);
+					if (closed) return;
+					string text = Encoding.ASCII.GetString(datagram);
 					byte[] bytes = text.Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(h => Convert.ToByte(h, 16)).ToArray();
 					Record("udp", bytes);
 				}
@@ -95,7 +98,8 @@ namespace StandInDrone
 				while (true)
 				{
 					HttpListenerContext context = http.GetContext();
-					ThreadPool.QueueUserWorkItem(_ => Answer(context));
+					// A request the client dropped, or one still open when the listener closes, ends quietly.
+					ThreadPool.QueueUserWorkItem(_ => { try { Answer(context); } catch (Exception) { } });
 				}
 			}
 			catch (Exception) { }
@@ -103,11 +107,6 @@ namespace StandInDrone
 
 		void Answer(HttpListenerContext context)
 		{
-			if (cameraMode == CameraMode.Silent)
-			{
-				lock (held) held.Add(context);
-				return;
-			}
 			byte[] body;
 			using (MemoryStream ms = new MemoryStream())
 			{
@@ -115,11 +114,14 @@ namespace StandInDrone
 				body = ms.ToArray();
 			}
 			JsonNode reply = null;
-			if (cameraMode == CameraMode.Normal)
+			try { reply = Flight(context.Request.Url, body) ?? (cameraMode == CameraMode.Normal ? Handle(context.Request.Url, body) : null); }
+			catch (Exception e) { report("[camera] bad request: " + e.Message); }
+			if (cameraMode == CameraMode.Silent)
 			{
-				try { reply = Handle(context.Request.Url, body); }
-				catch (Exception e) { report("[camera] bad request: " + e.Message); }
+				lock (held) held.Add(context);
+				return;
 			}
+			if (cameraMode == CameraMode.Error) reply = null;
 			context.Response.StatusCode = reply == null ? 500 : 200;
 			byte[] text = Encoding.UTF8.GetBytes(reply == null ? "{\"status\":\"failed\"}" : reply.ToJsonString());
 			context.Response.OutputStream.Write(text, 0, text.Length);
@@ -127,6 +129,16 @@ namespace StandInDrone
 		}
 
 		static JsonObject Succeed(JsonNode data) { return new JsonObject { ["status"] = "succeed", ["data"] = data }; }
+
+		/// <summary>A setParam flight packet reaches the drone whatever the camera answers.</summary>
+		JsonNode Flight(Uri url, byte[] body)
+		{
+			if (url.AbsolutePath != "/cgi-bin/ufoCtrl.cgi") return null;
+			JsonNode request = JsonNode.Parse(body);
+			if ((string)request["command"] != "setParam") return null;
+			Record("http", request["data"].AsArray().Select(n => (byte)(int)n).ToArray());
+			return Succeed(null);
+		}
 
 		JsonNode Handle(Uri url, byte[] body)
 		{
@@ -143,11 +155,6 @@ namespace StandInDrone
 			JsonNode request = JsonNode.Parse(body);
 			string command = (string)request["command"];
 			JsonNode data = request["data"];
-			if (url.AbsolutePath == "/cgi-bin/ufoCtrl.cgi" && command == "setParam")
-			{
-				Record("http", data.AsArray().Select(n => (byte)(int)n).ToArray());
-				return Succeed(null);
-			}
 			report("[camera] " + command + (data == null ? "" : " " + data.ToJsonString()));
 			lock (this)
 			{
@@ -174,6 +181,7 @@ namespace StandInDrone
 
 		public void Dispose()
 		{
+			closed = true;
 			udp.Close();
 			lock (held) foreach (HttpListenerContext c in held) c.Response.Abort();
 			http.Close();
