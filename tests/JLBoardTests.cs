@@ -181,4 +181,20 @@ public class JLBoardTests
 			Assert.Equal(JLCommon.ARGS_IN_RECORDING, Device.sdCardRecordState);
 		}
 	}
+
+	[Fact]
+	public void ABrokenLinkStopsTheStreamAndThePackets()
+	{
+		using (World world = Start())
+		{
+			JLBridge.BreakConnection();
+			world.Frames(1);
+			Assert.False(Device.isConnected);
+			Assert.False(World.Get<JLRTPlayControl>("JLVideo").IsRTStreamOpened);
+			world.host.Do("wait 0.1");
+			int count = world.host.drone.Packets.Length;
+			world.host.Do("wait 0.2");
+			Assert.Equal(count, world.host.drone.Packets.Length);
+		}
+	}
 }
