@@ -197,4 +197,20 @@ public class JLBoardTests
 			Assert.Equal(count, world.host.drone.Packets.Length);
 		}
 	}
+
+	[Fact]
+	public void StartSendHandsThePacketToTheBridgeEachStepUntilStopSend()
+	{
+		using (World world = Start())
+		{
+			SYSAREN_Protocol protocol = SYSAREN_Protocol.Instance;
+			protocol.StartSend();
+			world.Frames(3);
+			Assert.Equal(3, JLBridge.controlCommandCount);
+			Assert.Equal(System.BitConverter.ToString(protocol.data).Split('-'), JLBridge.controlCommand);
+			protocol.StopSend();
+			world.Frames(3);
+			Assert.Equal(3, JLBridge.controlCommandCount);
+		}
+	}
 }
