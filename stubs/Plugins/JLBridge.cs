@@ -24,7 +24,7 @@ public static class JLBridge
 	public static int controlCommandCount;
 
 	static string unityObject;
-	static bool connected, streamOpen, rtPlayOn, voice, silence, sdRecording, controlling;
+	static bool connected, streamOpen, rtPlayOn, silence, sdRecording, controlling;
 	static string quality = JLCommon.ARGS_RT_STREAM_OPEN_FLUENCY, size = JLCommon.ARGS_RT_STREAM_VGA;
 	static string mode = JLCommon.ARGS_VIDEO_MODE;
 	static string recordFile;
@@ -107,7 +107,6 @@ public static class JLBridge
 		}
 		else if (cmd == JLCommon.CMD_CONTROL_RTS_VOICE)
 		{
-			voice = args[0] == JLCommon.ARGS_OPEN_RTS_VOICE;
 			Reply(cmd, args[0]);
 		}
 		else if (cmd == JLCommon.CMD_DEVICE_MODE)
@@ -228,7 +227,7 @@ public static class JLBridge
 	/// <summary>A new camera, as after the device is switched off and on.</summary>
 	public static void Reset()
 	{
-		connected = streamOpen = rtPlayOn = voice = silence = sdRecording = controlling = takenByAnotherPhone = false;
+		connected = streamOpen = rtPlayOn = silence = sdRecording = controlling = takenByAnotherPhone = false;
 		quality = JLCommon.ARGS_RT_STREAM_OPEN_FLUENCY;
 		size = JLCommon.ARGS_RT_STREAM_VGA;
 		mode = JLCommon.ARGS_VIDEO_MODE;

@@ -48,7 +48,6 @@ namespace UnityEngine
 		}
 
 		public void Call(string method, params object[] args) { Dispatch(instance, method, args); }
-		public T Call<T>(string method, params object[] args) { return Wrap<T>(Dispatch(instance, method, args)); }
 		public T CallStatic<T>(string method, params object[] args) { return Wrap<T>(Dispatch(null, method, args)); }
 	}
 

@@ -182,7 +182,7 @@ namespace UnityEngine
 				if (c.destroyed) continue;
 				if (active && !c.awoken) Awaken(c);
 				else if (c is Behaviour b && b.enabled && c.awoken) Send(c, active ? "OnEnable" : "OnDisable");
-				if (!active) foreach (Coroutine co in coroutines) if (co.owner == c) co.done = true;
+				if (!active) StopCoroutines(c);
 			}
 			foreach (Transform child in go.transform.children.ToArray())
 			{
@@ -193,8 +193,13 @@ namespace UnityEngine
 		internal static void Forget(Component c)
 		{
 			components.Remove(c);
-			foreach (Coroutine co in coroutines) if (co.owner == c) co.done = true;
+			StopCoroutines(c);
 			invokes.RemoveAll(i => i.owner == c);
+		}
+
+		static void StopCoroutines(Component owner)
+		{
+			foreach (Coroutine co in coroutines) if (co.owner == owner) co.done = true;
 		}
 
 		internal static MethodInfo Find(Type type, string name, int argumentCount)
@@ -325,7 +330,6 @@ namespace UnityEngine
 	public static class Debug
 	{
 		public static void Log(object message) { Console.Out.WriteLine(message); }
-		public static void LogWarning(object message) { Console.Out.WriteLine(message); }
 
 		public static void LogError(object message)
 		{

@@ -70,10 +70,8 @@ namespace UnityEngine
 		public Transform transform { get { return gameObject.transform; } }
 		public override string name { get { return gameObject.name; } set { gameObject.name = value; } }
 		public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
-		public Component GetComponent(Type type) { return gameObject.GetComponent(type); }
 		public T GetComponentInChildren<T>() { return gameObject.GetComponentInChildren<T>(); }
 		public T[] GetComponentsInChildren<T>() { return gameObject.GetComponentsInChildren<T>(); }
-		public void SendMessage(string method, object value) { gameObject.SendMessage(method, value); }
 
 		internal bool Live { get { return !destroyed && !gameObject.IsPrefab; } }
 
@@ -118,18 +116,12 @@ namespace UnityEngine
 
 		public void StopCoroutine(Coroutine routine) { routine.done = true; }
 
-		public void StopAllCoroutines() { foreach (Coroutine c in Engine.coroutines) if (c.owner == this) c.done = true; }
-
 		public void Invoke(string method, float time) { InvokeRepeating(method, time, -1); }
 
 		public void InvokeRepeating(string method, float time, float repeatRate)
 		{
 			Engine.invokes.Add(new Engine.Invocation { owner = this, method = method, due = Engine.now + time, rate = repeatRate });
 		}
-
-		public void CancelInvoke() { Engine.invokes.RemoveAll(i => i.owner == this); }
-
-		public static void print(object message) { Debug.Log(message); }
 	}
 
 	/// <summary>Handle of a running coroutine; steps after Update each frame.</summary>
@@ -174,8 +166,6 @@ namespace UnityEngine
 		internal readonly List<Component> components = new List<Component>();
 		internal bool kept, prefab;
 		bool active = true;
-
-		public GameObject() : this("New Game Object") { }
 
 		public GameObject(string name, params Type[] types)
 		{
@@ -275,8 +265,6 @@ namespace UnityEngine
 			active = value;
 			if (wasActive != activeInHierarchy && !IsPrefab) Engine.ActivationChanged(this, activeInHierarchy);
 		}
-
-		public void SendMessage(string method) { SendMessage(method, null); }
 
 		public void SendMessage(string method, object value)
 		{

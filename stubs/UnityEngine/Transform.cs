@@ -15,8 +15,6 @@ namespace UnityEngine
 		public Vector3 localPosition { get { return localPos; } set { localPos = value; } }
 		public Transform parent { get { return parentTransform; } set { SetParent(value); } }
 		public Transform root { get { return parentTransform == null ? this : parentTransform.root; } }
-		public int childCount { get { return children.Count; } }
-		public Transform GetChild(int index) { return children[index]; }
 
 		/// <summary>Keeps the local placement, so a child moves with its new parent.</summary>
 		public void SetParent(Transform newParent)
@@ -107,6 +105,5 @@ namespace UnityEngine
 	{
 		public float x, y, width, height;
 		public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
-		public bool Contains(Vector2 point) { return point.x >= x && point.x < x + width && point.y >= y && point.y < y + height; }
 	}
 }
