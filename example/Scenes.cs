@@ -123,9 +123,12 @@ public static class Scenes
 		else Btn("Back", bar.transform, -600, 0, b => bar.GoBack(), "<");
 	}
 
-	static NativeHelper Phone(GameObject go)
+	/// <summary>The Realtek camera's client, pointed at the stand-in drone.</summary>
+	static void RealtekCamera()
 	{
-		return go.GetComponent<NativeHelper>() ?? go.AddComponent<NativeHelper>();
+		RealtekRemoteDevice realtek = Go("RealtekRemoteDevice", null, typeof(NativeHelper), typeof(RealtekRemoteDevice)).GetComponent<RealtekRemoteDevice>();
+		realtek.address = cameraAddress;
+		realtek.rtspAddress = "rtsp://" + droneAddress + "/live";
 	}
 
 	// ---- scenes ----
@@ -155,9 +158,7 @@ public static class Scenes
 		Transform canvas = Canvas();
 		GameObject native = Go("NativeHelper", null, typeof(NativeHelper), typeof(JLRemoteDevice));
 		native.GetComponent<JLRemoteDevice>().allowVerifyDevice = true;
-		RealtekRemoteDevice realtek = Go("RealtekRemoteDevice", null, typeof(NativeHelper), typeof(RealtekRemoteDevice)).GetComponent<RealtekRemoteDevice>();
-		realtek.address = cameraAddress;
-		realtek.rtspAddress = "rtsp://" + droneAddress + "/live";
+		RealtekCamera();
 
 		// JL video
 		JLRTPlayControl jlVideo = Go("JLVideo", canvas, typeof(RectTransform), typeof(JLRTPlayControl)).GetComponent<JLRTPlayControl>();
@@ -282,9 +283,7 @@ public static class Scenes
 	public static void RealtekSettings()
 	{
 		Transform canvas = Canvas();
-		RealtekRemoteDevice realtek = Go("RealtekRemoteDevice", null, typeof(NativeHelper), typeof(RealtekRemoteDevice)).GetComponent<RealtekRemoteDevice>();
-		realtek.address = cameraAddress;
-		realtek.rtspAddress = "rtsp://" + droneAddress + "/live";
+		RealtekCamera();
 		RealtekSettingController c = Go("RealtekSettingController", null, typeof(RealtekSettingController)).GetComponent<RealtekSettingController>();
 		c.toastPrefab = toastPrefab;
 		c.hudPrefab = hudPrefab;
