@@ -21,6 +21,8 @@ public static class Scenes
 		Label("Text", toastPrefab.transform, "", 0, 0);
 		hudPrefab = Prefab("HUD", typeof(HUD));
 		hudPrefab.GetComponent<HUD>().messageText = Label("Message", hudPrefab.transform, "", 0, 0);
+		// The launch scene's one object, made before the first scene loads and kept across loads.
+		Go("ToastManager", null, typeof(ToastManager)).GetComponent<ToastManager>().toastPrefab = toastPrefab;
 		Engine.RegisterScene("NotRightWifiScene", StartScreen);
 		Engine.RegisterScene("Control", Control);
 		Engine.RegisterScene("Settings", Settings);
@@ -136,7 +138,6 @@ public static class Scenes
 	public static void StartScreen()
 	{
 		Transform canvas = Canvas();
-		Go("ToastManager", null, typeof(ToastManager)).GetComponent<ToastManager>().toastPrefab = toastPrefab;
 		GameObject main = Go("Main", null, typeof(NativeHelper), typeof(NotRightWifiController));
 		NotRightWifiController c = main.GetComponent<NotRightWifiController>();
 		c.titleText = Label("Title", canvas, "WiFi UFO", 0, 300);

@@ -35,11 +35,14 @@ public class Toast : MonoBehaviour {
 	{
 		yield return new WaitForSeconds(after);
 		this.gameObject.SetActive(false);
-		// Destroy takes effect at the end of the frame, so the notification below still runs.
+		// OnDestroy posts OnToastHide once the toast is gone.
 		Destroy (this.gameObject);
+	}
 
+	// Posted however the toast goes, a scene load included, so that ToastManager shows the next one.
+	void OnDestroy()
+	{
 		NotificationCenter.Instance.Post ("OnToastHide", null);
-
 	}
 
 	/// <summary>

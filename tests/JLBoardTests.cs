@@ -146,6 +146,41 @@ public class JLBoardTests
 	}
 
 	[Fact]
+	public void AfterLeavingWithAToastShowingAndComingBackAPhotoIsTakenOnceAndToastsShowOneAtATime()
+	{
+		using (World world = Start())
+		{
+			world.host.Do("wait 1");
+			world.host.Do("card error");
+			Assert.Single(Object.FindObjectsOfType<Toast>());
+			world.host.Do("tap Back");
+			world.host.Do("tap Play");
+			world.host.Do("wait 0.5");
+			world.host.Do("card offline");
+			TextWriter console = System.Console.Out;
+			StringWriter log = new StringWriter();
+			HashSet<string> toasts = new HashSet<string>();
+			System.Console.SetOut(log);
+			try
+			{
+				world.host.Do("tap Photo");
+				for (int i = 0; i < 300; i++)
+				{
+					Toast[] shown = Object.FindObjectsOfType<Toast>();
+					Assert.True(shown.Length <= 1);
+					if (shown.Length == 1) toasts.Add(shown[0].GetComponentInChildren<Text>().text);
+					if (i < 25) world.host.Wait(Host.FrameTime);
+					else world.Frames(1);
+				}
+			}
+			finally { System.Console.SetOut(console); }
+			Assert.Equal(3, log.ToString().Split('\n').Count(line => line.Trim() == "TakePhoto"));
+			Assert.Contains("Take Photo", toasts);
+			Assert.Single(Object.FindObjectsOfType<ToastManager>());
+		}
+	}
+
+	[Fact]
 	public void RecordStartsPhoneAndCardRecordingWithTheRecordGroupAndStopsBoth()
 	{
 		using (World world = Start())

@@ -18,7 +18,11 @@ namespace UnityEngine.Events
 		protected void Add(Delegate d) { listeners.Add(d); }
 		protected void Remove(Delegate d) { listeners.Remove(d); }
 		public void RemoveAllListeners() { listeners.Clear(); }
-		protected void Raise(params object[] args) { foreach (Delegate d in listeners.ToArray()) d.DynamicInvoke(args); }
+		// As in Unity, a listener whose target is a destroyed object is skipped.
+		protected void Raise(params object[] args)
+		{
+			foreach (Delegate d in listeners.ToArray()) if (!(d.Target is Object o) || o) d.DynamicInvoke(args);
+		}
 	}
 
 	[Serializable]
