@@ -149,7 +149,9 @@ public sealed class Host : IDisposable
 	/// <summary>A path drawn with a finger over the drawing surface, in screen points.</summary>
 	static void Draw(float[] xy)
 	{
-		GameObject surface = UnityEngine.Object.FindObjectsOfType<UILineRenderer>()[0].gameObject;
+		UILineRenderer[] surfaces = UnityEngine.Object.FindObjectsOfType<UILineRenderer>();
+		if (surfaces.Length == 0) throw new ArgumentException("no active drawing surface");
+		GameObject surface = surfaces[0].gameObject;
 		List<PointerEventData> points = new List<PointerEventData>();
 		for (int i = 0; i + 1 < xy.Length; i += 2) points.Add(new PointerEventData { position = new Vector2(xy[i], xy[i + 1]) });
 		Send<IPointerDownHandler>(surface, points[0], (h, d) => h.OnPointerDown(d));

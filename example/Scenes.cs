@@ -151,7 +151,7 @@ public static class Scenes
 		Btn("Simulator", group, 0, -150, b => c.openSimulator(), "Simulator");
 		Btn("Settings", group, 200, -150, b => c.openSetting(), "Settings");
 		Btn("WifiSetting", group, 400, -150, b => c.openWifiSetting(), "Wi-Fi");
-		Btn("Quit", canvas, 600, 340, b => Application.Quit(), "Quit");
+		Btn("Quit", canvas, 600, 340, b => c.Quit(), "Quit");
 	}
 
 	public static void Control()
@@ -207,19 +207,21 @@ public static class Scenes
 		jl.leftJoystickPostion = new Vector2(-450, -200);
 		jl.rightJoystickPostion = new Vector3(450, -200);
 
-		jl.gasJoystickGroup = Ui<RectTransform>("GasJoystickGroup", canvas, -450, -200, 300, 300).gameObject;
-		jl.dirJoystickGroup = Ui<CanvasGroup>("DirJoystickGroup", canvas, 450, -200, 300, 300).gameObject;
+		Transform flight = (control.flightControls = Ui<RectTransform>("FlightControls", canvas, 0, 0, Screen.width, Screen.height).gameObject).transform;
+		jl.gasJoystickGroup = Ui<RectTransform>("GasJoystickGroup", flight, -450, -200, 300, 300).gameObject;
+		jl.dirJoystickGroup = Ui<CanvasGroup>("DirJoystickGroup", flight, 450, -200, 300, 300).gameObject;
 		jl.leftJoystick = rt.leftJoystick = Stick("LeftJoystick", jl.gasJoystickGroup.transform, 0, 0);
 		jl.rightJoystick = rt.rightJoystick = Stick("RightJoystick", jl.dirJoystickGroup.transform, 0, 0);
-		jl.AILSeekbar = Trim("AILSeekbar", canvas, 0, -330);
-		jl.ELESeekbar = Trim("ELESeekbar", canvas, -250, -60);
-		jl.RUDDSeekbar = Trim("RUDDSeekbar", canvas, 0, -270);
+		jl.AILSeekbar = Trim("AILSeekbar", flight, 0, -330);
+		jl.ELESeekbar = Trim("ELESeekbar", flight, -250, -60);
+		jl.RUDDSeekbar = Trim("RUDDSeekbar", flight, 0, -270);
 
 		jl.recodingGroup = rt.recodingGroup = Ui<RecordGroup>("RecordGroup", canvas, 0, 300, 160, 40).gameObject;
 		RecordGroup record = jl.recodingGroup.GetComponent<RecordGroup>();
 		record.image = Ui<Image>("Dot", record.transform, -60, 0, 20, 20);
 		record.text = Label("Time", record.transform, "00:00", 20, 0);
 		jl.speechText = Label("SpeechText", canvas, "请说出指令", 0, 100);
+		jl.speechText.gameObject.SetActive(false);
 		rt.usedTimeText = Label("UsedTime", canvas, "", 500, 340);
 
 		Btn("Photo", canvas, 600, 100, control.OnPhotoClick);
@@ -229,11 +231,11 @@ public static class Scenes
 		jl.closePreviewSprite = Art("preview_off");
 		rt.openPreviewSprite = jl.openPreviewSprite;
 		rt.closePreviewSprite = jl.closePreviewSprite;
-		jl.takeOffButton = Btn("TakeOff", canvas, -600, 200, b => jl.TakeOff());
-		jl.landButton = Btn("Land", canvas, -600, 100, b => jl.Land());
-		jl.stopButton = Btn("Stop", canvas, -600, 0, b => jl.Stop());
-		jl.turnOutButton = Btn("TurnOut", canvas, -600, -100, b => jl.TurnOut());
-		jl.showHideButton = Btn("ShowHide", canvas, 600, 300, null);
+		jl.takeOffButton = Btn("TakeOff", flight, -600, 200, b => jl.TakeOff());
+		jl.landButton = Btn("Land", flight, -600, 100, b => jl.Land());
+		jl.stopButton = Btn("Stop", flight, -600, 0, b => jl.Stop());
+		jl.turnOutButton = Btn("TurnOut", flight, -600, -100, b => jl.TurnOut());
+		jl.showHideButton = Btn("ShowHide", canvas, 600, 300, control.OnShowHideClick);
 		jl.revButton = Btn("Rev", canvas, -450, 300, jl.OnRevButtonClick);
 		jl.vrButton = Btn("VR", canvas, -350, 300, jl.OnVRButtonClick);
 		jl.noHeadButton = Btn("NoHead", canvas, -250, 300, jl.OnNoHeadButtonClick);

@@ -495,5 +495,14 @@ public class JLRemoteDevice : MonoBehaviour
 	{
 		onTakePhoto.Invoke();
 	}
+
+	/// <summary>
+	/// "state,text" when a phone-side recording can't be written.
+	/// </summary>
+	public void OnNoCardRecordError(string msg)
+	{
+		string[] parts = msg.Split(new char[] { ',' }, 2);
+		onRecordError.Invoke(int.Parse(parts[0]), parts[1]);
+	}
 	#endregion
 }

@@ -172,6 +172,7 @@ public class JL_SYSAREN_Controller : ProtocolController {
 			}
 			
 		});
+		remoteDevice.onRecordError.AddListener(OnRecordError);
 		recodingGroup.SetActive(false);
 		
 		if(remoteDevice.isConnected) {

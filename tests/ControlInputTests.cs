@@ -139,11 +139,38 @@ public class ControlInputTests
 	}
 
 	[Fact]
+	public void ShowHideTogglesTheFlightControlsAndIsKeptAndVRHidesThemAndDisablesTheButton()
+	{
+		string folder;
+		using (World world = Control())
+		{
+			folder = world.folder;
+			world.host.Do("tap ShowHide");
+			Assert.Null(GameObject.Find("Land"));
+			Assert.Equal(1, PlayerPrefs.GetInt("hide_control"));
+			world.host.Do("tap ShowHide");
+			Assert.NotNull(GameObject.Find("LeftJoystick"));
+			Assert.Equal(0, PlayerPrefs.GetInt("hide_control"));
+			world.host.Do("tap VR");
+			Assert.Null(GameObject.Find("Land"));
+			Assert.False(World.Get<Button>("ShowHide").interactable);
+			world.host.Do("tap VR");
+			Assert.True(World.Get<Button>("ShowHide").interactable);
+		}
+		using (World world = Control(keepFolder: folder))
+		{
+			Assert.Null(GameObject.Find("Land"));
+		}
+	}
+
+	[Fact]
 	public void VoicePhraseMovesAStickForItsTimeAndIsToasted()
 	{
 		using (World world = Control())
 		{
+			Assert.Null(GameObject.Find("SpeechText"));
 			world.host.Do("tap Voice");
+			Assert.NotNull(GameObject.Find("SpeechText"));
 			world.host.Do("say forward");
 			Assert.Equal("127,177", Right());
 			Assert.Contains(Object.FindObjectsOfType<Toast>(), t => t.GetComponentInChildren<Text>().text == "forward");

@@ -196,6 +196,10 @@ public class JLBoardTests
 			Assert.False(Device.IsRecording);
 			Assert.Equal("0", Device.sdCardRecordState);
 			Assert.Null(GameObject.Find("RecordGroup"));
+			world.host.Do("tap Record");
+			Directory.Delete(Device.GetMediaPath(), true);
+			Assert.Contains("Record Error", Toasts(world, 250));
+			Assert.False(Device.IsRecording);
 		}
 	}
 

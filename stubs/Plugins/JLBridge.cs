@@ -155,7 +155,7 @@ public static class JLBridge
 			packageCount++;
 			receiveDataCount += size == JLCommon.ARGS_RT_STREAM_720P ? 40960 : 20480;
 			if (pendingFrames < bufferSize) pendingFrames++; else droppedFrames++;
-			if (recordFile != null) File.AppendAllText(recordFile, "frame\n");
+			if (recordFile != null) WriteRecord(() => File.AppendAllText(recordFile, "frame\n"));
 		}
 	}
 
@@ -205,7 +205,18 @@ public static class JLBridge
 	public static void StartNoCardRecord(string path, string fileName, int frameRate, int width, int height, int intervalTime)
 	{
 		recordFile = Path.Combine(path, fileName);
-		File.WriteAllText(recordFile, "AVI " + width + "x" + height + "@" + frameRate + "\n");
+		WriteRecord(() => File.WriteAllText(recordFile, "AVI " + width + "x" + height + "@" + frameRate + "\n"));
+	}
+
+	/// <summary>A phone-side recording whose file can't be written stops, and the app is told.</summary>
+	static void WriteRecord(Action write)
+	{
+		try { write(); }
+		catch (Exception e) when (e is IOException || e is UnauthorizedAccessException)
+		{
+			recordFile = null;
+			Post("OnNoCardRecordError", "1," + e.Message);
+		}
 	}
 
 	public static void StopNoCardRecord() { recordFile = null; }
