@@ -321,8 +321,10 @@ public static class Scenes
 		Transform canvas = Canvas();
 		GameObject terrain = Go("Terrain", null);
 		GameObject smoke = Go("Smoke", null, typeof(ParticleSystem));
-		GameObject droneGo = Go("Drone", null, typeof(Rigidbody), typeof(Animation), typeof(AudioSource), typeof(AudioSource), typeof(Drone));
+		GameObject droneGo = Go("Drone", null, typeof(Rigidbody), typeof(BoxCollider), typeof(Animation), typeof(AudioSource), typeof(AudioSource), typeof(Drone));
 		droneGo.transform.position = new Vector3(0, 6, 20);
+		// The drone's centre is 1 unit above the ground when it has landed.
+		droneGo.GetComponent<BoxCollider>().size = new Vector3(2, 2, 2);
 		Drone drone = droneGo.GetComponent<Drone>();
 		drone.droneAnimation = droneGo.GetComponent<Animation>();
 		drone.audioHitGrassSource = droneGo.GetComponents<AudioSource>()[1];

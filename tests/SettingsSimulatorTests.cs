@@ -113,16 +113,17 @@ public class SettingsSimulatorTests
 			Drone drone = World.Get<Drone>("Drone");
 			Vector3 landed = drone.transform.position;
 			world.Frames(25);
-			Assert.Equal(0, landed.y);
+			Assert.Equal(1, landed.y);
 			Assert.Equal(landed, drone.transform.position);
 			Assert.Equal(0, Metres("Speed"));
+			Assert.Equal("0.00m", World.Text("Height"));
 			Assert.True(drone.droneAnimation.IsPlaying("Stop"));
 			Assert.False(drone.audioLoopSource.isPlaying);
 			Assert.True(drone.audioHitGrassSource.isPlaying);
 			Assert.Equal(1, drone.audioHitGrassSource.volume);
 			world.host.Do("release LeftJoystick");
 			Assert.True(drone.smokeParticle.isPlaying);
-			Assert.Equal(0, drone.transform.position.y);
+			Assert.Equal(1, drone.transform.position.y);
 		}
 	}
 
@@ -158,7 +159,7 @@ public class SettingsSimulatorTests
 			world.host.Do("stick RightJoystick 0.6 0.8");
 			for (int i = 0; i < 400 && drone.distance.magnitude <= 40; i++) world.Frames(1);
 			world.host.Do("stick LeftJoystick 0 1");
-			world.Frames(50);
+			world.Frames(40);
 			Assert.Equal(127, SYSAREN_Protocol.Instance.upDown);
 			Assert.True(drone.GetComponent<Rigidbody>().velocity.y < -4);
 			Assert.True(input.warningText.color.a > 0.9f);

@@ -246,7 +246,7 @@ namespace UnityEngine
 		public static string version { get; set; } = "1.0";
 		public static string productName { get; set; } = "WifiDrone";
 		public static string persistentDataPath { get; set; } =
-			Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "WifiDrone");
+			Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "WifiDrone");
 		public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
 		public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
 

@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine (UnityEngine.dll): plain physics (gravity, forces, one ground plane
-// at y = 0), the camera's projection, and the media components. Written for this project from its
-// callers; not Unity's code.
+// at y = 0 that box colliders rest on), the camera's projection, and the media components. Written
+// for this project from its callers; not Unity's code.
 using System;
 
 namespace UnityEngine
@@ -40,6 +40,12 @@ namespace UnityEngine
 		public Vector3 relativeVelocity { get; internal set; }
 	}
 
+	/// <summary>A box centred on its transform; a Rigidbody with one rests on the ground at its bottom.</summary>
+	public sealed class BoxCollider : Component
+	{
+		public Vector3 size = Vector3.one;
+	}
+
 	public sealed class Rigidbody : Component
 	{
 		public float mass = 1;
@@ -69,10 +75,12 @@ namespace UnityEngine
 			if (kinematic) return;
 			velocity = velocity + (f / mass + (useGravity ? Physics.gravity : Vector3.zero)) * dt;
 			Vector3 p = transform.position + velocity * dt;
-			bool touching = p.y <= 0;
+			BoxCollider box = GetComponent<BoxCollider>();
+			float bottom = box != null ? box.size.y / 2 : 0;
+			bool touching = p.y <= bottom;
 			if (touching)
 			{
-				p.y = 0;
+				p.y = bottom;
 				Vector3 impact = -velocity;
 				velocity = Vector3.zero;
 				transform.position = p;
