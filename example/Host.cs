@@ -149,9 +149,7 @@ public sealed class Host : IDisposable
 	/// <summary>A path drawn with a finger over the drawing surface, in screen points.</summary>
 	static void Draw(float[] xy)
 	{
-		UILineRenderer[] surfaces = UnityEngine.Object.FindObjectsOfType<UILineRenderer>();
-		if (surfaces.Length == 0) throw new ArgumentException("no active drawing surface");
-		GameObject surface = surfaces[0].gameObject;
+		GameObject surface = Find("DrawingSurface");
 		List<PointerEventData> points = new List<PointerEventData>();
 		for (int i = 0; i + 1 < xy.Length; i += 2) points.Add(new PointerEventData { position = new Vector2(xy[i], xy[i + 1]) });
 		Send<IPointerDownHandler>(surface, points[0], (h, d) => h.OnPointerDown(d));
