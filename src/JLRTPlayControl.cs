@@ -232,9 +232,10 @@ public class JLRTPlayControl : MonoBehaviour {
 		remoteDevice.onVerifyDevcie.RemoveListener (OnVerified);
 		remoteDevice.onConnectionBroken.RemoveListener (OnConnectionBroken);
 
-		// Listeners are removed first, so the close reply is not handled here and isRTStreamOpened
-		// is not cleared by it.
+		// Listeners are removed first, so the close reply is not handled here: the open flag is
+		// cleared here instead, so that OnEnable opens the stream again.
 		StopRTPlay ();
+		isRTStreamOpened = false;
 		remoteDevice.SetRTPlayOn (false);
 	}
 

@@ -256,7 +256,7 @@ public class JLRemoteDevice : MonoBehaviour
 	{
 		Debug.Log("TakePhoto");
 		System.DateTime now = System.DateTime.Now;
-		string fileName = now.ToString("yyyy-MM-dd-hh:mm:ss:ff") + ".jpg";
+		string fileName = now.ToString("yyyy-MM-dd-HH-mm-ss-ff") + ".jpg";
 		string strPath = GetMediaPath();
 		strPath = Path.Combine(strPath, fileName);
 		JLBridge.TakePhoto(strPath);
@@ -271,7 +271,7 @@ public class JLRemoteDevice : MonoBehaviour
 	{
 		string strPath = GetMediaPath();
 		System.DateTime now = System.DateTime.Now;
-		string fileName = now.ToString("yyyy-MM-dd-hh:mm:ss:ff") + ".avi";
+		string fileName = now.ToString("yyyy-MM-dd-HH-mm-ss-ff") + ".avi";
 		JLBridge.StartNoCardRecord(strPath, fileName, frameRate, videoWidth, videoHeight, intervalTime);
 	}
 
@@ -351,6 +351,7 @@ public class JLRemoteDevice : MonoBehaviour
 		if (deviceMode.Equals(JLCommon.ARGS_PHOTO_MODE))
 		{
 			Debug.Log("开始SD卡拍照");
+			sdCardTakingPhoto = true;
 			JLBridge.SendCommand(JLCommon.CTP_ID_DEFAULT, JLCommon.CMD_TAKE_PHOTO, new string[] { JLCommon.ARGS_TAKE_PHOTO });
 		}
 		else

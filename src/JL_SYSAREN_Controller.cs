@@ -34,6 +34,11 @@ public class JL_SYSAREN_Controller : ProtocolController {
 	private Vector2 prePoint;
 
 	PocketSphinx pocketSphinx;
+	// Kept so that OnDestroy can take them off the device, which outlives this scene.
+	private UnityAction onTakePhotoListener, onConnectListener;
+	private UnityAction<string> onErrorListener, onErrorReconnectListener;
+	private UnityAction<JLMessage> onReceiveListener;
+	private UnityAction<bool> onVerifyListener;
 	private string sphinxResult;
 	private int photoTakenCount;
     public static string PREF_SPEED_INDEX = "jl_pref_speed_index";
@@ -157,7 +162,7 @@ public class JL_SYSAREN_Controller : ProtocolController {
 		Debug.Log("persistentDataPath " + Application.persistentDataPath);
 		Debug.Log(DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss"));
 
-		remoteDevice.onTakePhoto.AddListener(() => {
+		remoteDevice.onTakePhoto.AddListener(onTakePhotoListener = () => {
 			// The handler issues a follow-up TakePhoto only while the count is 0 or 1. It shows
 			// the toast only when the count reaches exactly 3. OnPhotoClick resets the count to 0
 			// before each non-SD photo.
@@ -179,18 +184,18 @@ public class JL_SYSAREN_Controller : ProtocolController {
 			dataClient.InitSocket();
 		}
 
-		remoteDevice.onConnect.AddListener(() => {
+		remoteDevice.onConnect.AddListener(onConnectListener = () => {
 			remoteDevice.GetSDCardState((JLMessage msg) => {
 				
 			});
 			dataClient.InitSocket();
 		});
 
-		remoteDevice.onError.AddListener((error) => {
+		remoteDevice.onError.AddListener(onErrorListener = (error) => {
 			Debug.Log("Jie Li client onError: " + error);
 		});
 
-		remoteDevice.onReceive.AddListener((msg) => {
+		remoteDevice.onReceive.AddListener(onReceiveListener = (msg) => {
 			if(msg.name.Equals(JLCommon.CMD_SDCARD_STATE)) {
 				if(msg.args[0].Equals(JLCommon.ARGS_SDCARD_ONLINE)) {
 					ShowToast(I18n.Instance.s ("SDCardOnline"));
@@ -219,7 +224,7 @@ public class JL_SYSAREN_Controller : ProtocolController {
 		});
 
 
-		remoteDevice.onVerifyDevcie.AddListener((isVerified) => {
+		remoteDevice.onVerifyDevcie.AddListener(onVerifyListener = (isVerified) => {
 			Debug.Log("验证回调");
 			if(!isVerified) {
 				NotificationCenter.Instance.Post("Message", "错误数据");
@@ -254,7 +259,7 @@ public class JL_SYSAREN_Controller : ProtocolController {
 		rtPlayControl.UpdateChanged();
 
 		
-		remoteDevice.onError.AddListener((msg) => {
+		remoteDevice.onError.AddListener(onErrorReconnectListener = (msg) => {
 			remoteDevice.CreateClient();
 		});
 
@@ -468,6 +473,22 @@ public class JL_SYSAREN_Controller : ProtocolController {
 		dataClient.CloseSocket();
     }
 
+	/// <summary>
+	/// The device and the recogniser outlive this scene, so this controller's listeners are taken
+	/// off them when it goes.
+	/// </summary>
+	void OnDestroy() {
+		remoteDevice.onTakePhoto.RemoveListener(onTakePhotoListener);
+		remoteDevice.onRecordError.RemoveListener(OnRecordError);
+		remoteDevice.onConnect.RemoveListener(onConnectListener);
+		remoteDevice.onError.RemoveListener(onErrorListener);
+		remoteDevice.onError.RemoveListener(onErrorReconnectListener);
+		remoteDevice.onReceive.RemoveListener(onReceiveListener);
+		remoteDevice.onVerifyDevcie.RemoveListener(onVerifyListener);
+		pocketSphinx.onParticalResult.RemoveListener(OnSphinxParticalResult);
+		pocketSphinx.onResult.RemoveListener(OnSphinxResult);
+	}
+
 	void FixedUpdate() {
 		cost += Time.fixedDeltaTime;
         // The timer counts whole fixed steps, so packets go out at most once per step even if
@@ -498,17 +519,17 @@ public class JL_SYSAREN_Controller : ProtocolController {
 			float y = Input.acceleration.y;
 			float z = Input.acceleration.z;
 			Debug.Log("x: " + x + " y: " + y + " z: " + z);
-			// Raw accelerometer x and y go straight in as the stick vector, with no clamp or
-			// scaling.
-			rightJoystick.InputVector = new Vector2(x, y);
+			// Accelerometer x and y go in as the stick vector, each held within the stick's -1..1,
+			// so a jolt past one g gives full deflection and no wrapped byte.
+			rightJoystick.InputVector = new Vector2(Mathf.Clamp(x, -1.0f, 1.0f), Mathf.Clamp(y, -1.0f, 1.0f));
 		}
 
 		int min = 27;
 		int max = 227;
 
 		// Stick axes run -1..1 and map linearly onto bytes 27..227, so -1 gives 27, 0 gives 127
-		// and 1 gives 227. A value outside -1..1, such as raw tilt, gives numbers beyond that
-		// range before the byte cast.
+		// and 1 gives 227. A value outside -1..1 would give numbers beyond that range before the
+		// byte cast.
 		protocol.leftRight = (byte)((rightJoystick.Horizontal() + 1) / 2 * (max - min) + min);
 		protocol.forwardBackward = (byte)((rightJoystick.Vertical() + 1) / 2 * (max - min) + min);
 		protocol.upDown = (byte)((leftJoystick.Vertical() + 1) / 2 * (max - min) + min);

@@ -56,7 +56,7 @@ public class PocketSphinx : MonoBehaviour
 
 	private void sphinx_cancel()
 	{
-		bridge.Call("call");
+		bridge.Call("cancel");
 	}
 
 	public static PocketSphinx Instance

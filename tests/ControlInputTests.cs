@@ -102,6 +102,8 @@ public class ControlInputTests
 			world.host.Do("stick RightJoystick 1 0");
 			world.host.Do("release RightJoystick");
 			Assert.Equal("157,87", Right());
+			world.host.Do("tilt 1.5 -2 0.9");
+			Assert.Equal("227,27", Right());
 			world.host.Do("tap Gravity");
 			Assert.Equal("127,127", Right());
 			world.host.Do("stick RightJoystick 1 0");

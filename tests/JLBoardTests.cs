@@ -38,6 +38,13 @@ public class JLBoardTests
 
 	static JLRemoteDevice Device { get { return JLRemoteDevice.GetInstance(); } }
 
+	/// <summary>A phone-side media file is named by the 24-hour time it was taken, with no colons.</summary>
+	static void AssertNamedByTime(string file)
+	{
+		string hour = File.GetLastWriteTime(file).ToString("HH");
+		Assert.Matches(@"^\d{4}-\d\d-\d\d-" + hour + @"-\d\d-\d\d-\d\d\.(jpg|avi)$", Path.GetFileName(file));
+	}
+
 	[Fact]
 	public void ConnectsVerifiesTheCameraAndToastsTheCardState()
 	{
@@ -76,6 +83,15 @@ public class JLBoardTests
 			world.Frames(95);
 			Assert.True((long)texture.nativeTexture > handle);
 			Assert.InRange(int.Parse(World.Text("Fps").Substring(5)), 24, 26);
+
+			JLRTPlayControl video = World.Get<JLRTPlayControl>("JLVideo");
+			video.enabled = false;
+			world.Frames(2);
+			Assert.False(JLBridge.IsStreaming);
+			video.enabled = true;
+			world.Frames(3);
+			Assert.True(video.IsRTStreamOpened);
+			Assert.True(JLBridge.IsStreaming);
 		}
 	}
 
@@ -141,6 +157,7 @@ public class JLBoardTests
 			world.host.Do("tap Photo");
 			world.host.Do("wait 0.5");
 			Assert.Equal(3, Directory.GetFiles(Device.GetMediaPath(), "*.jpg").Length);
+			Assert.All(Directory.GetFiles(Device.GetMediaPath(), "*.jpg"), AssertNamedByTime);
 			Assert.Equal("Take Photo", Toasts(world, 220).Last());
 		}
 	}
@@ -163,6 +180,8 @@ public class JLBoardTests
 			System.Console.SetOut(log);
 			try
 			{
+				Engine.PostNativeMessage(Device.name, "OnError", "link lost");
+				world.Frames(2);
 				world.host.Do("tap Photo");
 				for (int i = 0; i < 300; i++)
 				{
@@ -175,6 +194,7 @@ public class JLBoardTests
 			}
 			finally { System.Console.SetOut(console); }
 			Assert.Equal(3, log.ToString().Split('\n').Count(line => line.Trim() == "TakePhoto"));
+			Assert.Single(log.ToString().Split('\n'), line => line.Trim() == "Jie Li client onError: link lost");
 			Assert.Contains("Take Photo", toasts);
 			Assert.Single(Object.FindObjectsOfType<ToastManager>());
 		}
@@ -190,7 +210,7 @@ public class JLBoardTests
 			Assert.True(Device.IsRecording);
 			Assert.Equal(JLCommon.ARGS_IN_RECORDING, Device.sdCardRecordState);
 			Assert.Equal("00:01", World.Text("Time"));
-			Assert.Single(Directory.GetFiles(Device.GetMediaPath(), "*.avi"));
+			AssertNamedByTime(Assert.Single(Directory.GetFiles(Device.GetMediaPath(), "*.avi")));
 			world.host.Do("tap Record");
 			world.Frames(2);
 			Assert.False(Device.IsRecording);

@@ -36,6 +36,7 @@ public class PocketSphinxPlugin
 
 	public void startListening() { listening = true; }
 	public void stop() { listening = false; }
+	public void cancel() { listening = false; }
 
 	/// <summary>The user speaks; heard only while listening.</summary>
 	public static bool Say(string phrase)
