@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Jobs 5, 6, 9 and 10: the Control screen's sticks, buttons, modes, trims, voice and drawing.</summary>
+/// <summary>The Control screen's sticks, buttons, modes, trims, voice and drawing.</summary>
 public class ControlInputTests
 {
 	static readonly string[] Square = { "127,127", "227,127", "127,227", "27,127", "127,127" };

@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Job 17 and the toast queue (job 11): the controls and helpers the screens use.</summary>
+/// <summary>The toast queue, and the controls and helpers the screens use.</summary>
 public class ControlsTests
 {
 	static string[] ShownToasts()

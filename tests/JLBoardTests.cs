@@ -6,7 +6,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Jobs 3, 4, 5, 7 and 8: the Control scene on the JL board's Wi-Fi.</summary>
+/// <summary>The Control scene on the JL board's Wi-Fi.</summary>
 public class JLBoardTests
 {
 	/// <summary>A fresh start, an optional action, then Play and a few frames.</summary>

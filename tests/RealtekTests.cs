@@ -7,7 +7,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Jobs 12, 13 and 15: the Realtek board's flight posts, video, photo, record and settings screen.</summary>
+/// <summary>The Realtek board's flight posts, video, photo, record and settings screen.</summary>
 public class RealtekTests
 {
 	// The test's thread, which plays the frames and sleeps in real-time waits, is one of the pool's

@@ -3,7 +3,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Job 14 (the JL settings screen) and job 16 (the flight simulator), through the scenes as built.</summary>
+/// <summary>The JL settings screen and the flight simulator, through the scenes as built.</summary>
 public class SettingsSimulatorTests
 {
 	static string Shown(string button) { return World.Get<Image>(button).sprite.name; }

@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-/// <summary>Jobs 1 and 2: the start screen, and every scene opened from it and left again.</summary>
+/// <summary>The start screen, and every scene opened from it and left again.</summary>
 public class StartTests
 {
 	static string Scene() { return SceneManager.GetActiveScene().name; }
