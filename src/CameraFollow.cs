@@ -61,11 +61,11 @@ public class CameraFollow : MonoBehaviour {
 		transform.LookAt (point2);
 
 		Vector3 cameraPosition = transform.position - following.position;
-		float distanceTofolloing = cameraPosition.magnitude;
+		float distanceToFollowing = cameraPosition.magnitude;
 
 		// Lerp clamps t to 0..1. With defaults, within 30 units the FOV is 66, and at 60 units it
 		// is 48.
-		float fieldValue = Mathf.Lerp (minFieldView, maxFieldView, distanceToStartScale / distanceTofolloing);
+		float fieldValue = Mathf.Lerp (minFieldView, maxFieldView, distanceToStartScale / distanceToFollowing);
 		camera.fieldOfView = fieldValue;
 	}
 

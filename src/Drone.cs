@@ -27,7 +27,7 @@ public class Drone : MonoBehaviour {
 	public float speedScale = 1;
 
 	Rigidbody rigidBody;
-	float blanceF;
+	float balanceForce;
 	public AudioSource audioLoopSource;
 	public AudioSource audioHitGrassSource;
 
@@ -42,7 +42,7 @@ public class Drone : MonoBehaviour {
 
 		Debug.Log ("Gravity " + Physics.gravity.y);
 		// Force that exactly cancels gravity, e.g. mass 1 at -9.81 gives 9.81.
-		blanceF = rigidBody.mass * -Physics.gravity.y;
+		balanceForce = rigidBody.mass * -Physics.gravity.y;
 		audioLoopSource = GetComponent<AudioSource>();
 	}
 
@@ -59,14 +59,14 @@ public class Drone : MonoBehaviour {
 		
 	public void SendSignal(SYSAREN_Protocol protocol) {
 		
-		float halfMaxF = blanceF * 2;
+		float maxUpForce = balanceForce * 2;
 
 		//send signal upDown 
 
 		float upF = (float)protocol.upDown *1 / 255;
 		// Lift ranges from 0 to twice the weight. upDown 128 gives about 1.004 times the weight,
 		// which is near hover.
-		float finalUpForce = upF * halfMaxF ;
+		float finalUpForce = upF * maxUpForce ;
 		rigidBody.AddForce(Vector3.up *finalUpForce );
 
 
@@ -121,7 +121,7 @@ public class Drone : MonoBehaviour {
 
 
 			// Horizontal force is capped at half the weight.
-			float finalForwardF = blanceF*0.5f;
+			float finalForwardF = balanceForce*0.5f;
 
 			Vector3 x = new Vector3 (leftRightF * finalForwardF, 0, 0);
 			Vector3 z = new Vector3 ( 0,0,forwardBackwardF * finalForwardF);

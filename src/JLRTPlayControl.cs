@@ -117,7 +117,7 @@ public class JLRTPlayControl : MonoBehaviour {
 	}
 	#endregion
 
-	#region private funciton
+	#region private function
     /*
      如果当前SDK处于实时流播放状态，发送关闭命令，在收到关闭命令的响应OnClose事件之后再开启流播放。
      如果当前SDK处于停止播放状态，在收到开启命令后开启实时流播放。
@@ -256,14 +256,13 @@ public class JLRTPlayControl : MonoBehaviour {
 			}
 
 			if (dataCacheText != null) {
-				int ms = JLBridge.GetRTDataCaches ();
+				int dataCaches = JLBridge.GetRTDataCaches ();
 				// The delay assumes 40 ms per cached JPEG, e.g. 5 cached frames read as 200 ms.
-				dataCacheText.text = "JPEG数据缓存: " + JLBridge.GetRTDataCaches () + " 延迟: " + ms * 40 + " ms";
+				dataCacheText.text = "JPEG数据缓存: " + dataCaches + " 延迟: " + dataCaches * 40 + " ms";
 			}
 
 			if (imageCacheText != null) {
-				int ms = JLBridge.GetImageCaches ();
-				imageCacheText.text = "图像缓存: " + ms;
+				imageCacheText.text = "图像缓存: " + JLBridge.GetImageCaches ();
 			}
 
 			if (reuseImageCacheText != null) {

@@ -292,19 +292,19 @@ public class JLRemoteDevice : MonoBehaviour
 		{
 			Directory.CreateDirectory(savePath);
 		}
-		string savePath1 = Path.Combine(savePath, saveFolder);
-		if (!Directory.Exists(savePath1))
+		string saveFolderPath = Path.Combine(savePath, saveFolder);
+		if (!Directory.Exists(saveFolderPath))
 		{
-			Directory.CreateDirectory(savePath1);
+			Directory.CreateDirectory(saveFolderPath);
 		}
 
-		string previewPath = Path.Combine(savePath1, "preview");
+		string previewPath = Path.Combine(saveFolderPath, "preview");
 		if (!Directory.Exists(previewPath))
 		{
 			Directory.CreateDirectory(previewPath);
 		}
 
-		return savePath1;
+		return saveFolderPath;
 	}
 
 	public string GetPreviewPath()
@@ -316,13 +316,13 @@ public class JLRemoteDevice : MonoBehaviour
 		{
 			Directory.CreateDirectory(savePath);
 		}
-		string savePath1 = Path.Combine(savePath, saveFolder);
-		if (!Directory.Exists(savePath1))
+		string saveFolderPath = Path.Combine(savePath, saveFolder);
+		if (!Directory.Exists(saveFolderPath))
 		{
-			Directory.CreateDirectory(savePath1);
+			Directory.CreateDirectory(saveFolderPath);
 		}
 
-		string previewPath = Path.Combine(savePath1, "preview");
+		string previewPath = Path.Combine(saveFolderPath, "preview");
 		if (!Directory.Exists(previewPath))
 		{
 			Directory.CreateDirectory(previewPath);

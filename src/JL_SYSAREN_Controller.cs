@@ -373,12 +373,12 @@ public class JL_SYSAREN_Controller : ProtocolController {
 			pocketSphinx.Setup("en");
 		}
 		
-		pocketSphinx.onParticalResult.AddListener(OnSphinxParticalResult);
+		pocketSphinx.onPartialResult.AddListener(OnSphinxPartialResult);
 		pocketSphinx.onResult.AddListener(OnSphinxResult);
 	}
 
 
-	public void OnSphinxParticalResult(string result) {
+	public void OnSphinxPartialResult(string result) {
 		sphinxResult = result.ToLower();
 		// Recognition is stopped and restarted on every partial result, so the final result that
 		// follows comes from a fresh listen.
@@ -485,7 +485,7 @@ public class JL_SYSAREN_Controller : ProtocolController {
 		remoteDevice.onError.RemoveListener(onErrorReconnectListener);
 		remoteDevice.onReceive.RemoveListener(onReceiveListener);
 		remoteDevice.onVerifyDevcie.RemoveListener(onVerifyListener);
-		pocketSphinx.onParticalResult.RemoveListener(OnSphinxParticalResult);
+		pocketSphinx.onPartialResult.RemoveListener(OnSphinxPartialResult);
 		pocketSphinx.onResult.RemoveListener(OnSphinxResult);
 	}
 

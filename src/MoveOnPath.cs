@@ -37,7 +37,7 @@ public class MoveOnPath : MonoBehaviour {
 
     void Start () {
         lineRender.onPathEnded.AddListener(OnPathEnded);
-        lineRender.onPathStarted.AddListener(OnPathStated);
+        lineRender.onPathStarted.AddListener(OnPathStarted);
     }
 	
     void Update () {
@@ -128,7 +128,7 @@ public class MoveOnPath : MonoBehaviour {
     /// Stops a run in progress when a new path starts; the stopped run skips its onMoveEnded, Hide
     /// and Reset steps.
     /// </summary>
-    public void OnPathStated()
+    public void OnPathStarted()
     {
         if (moveCoroutine != null)
         {

@@ -30,7 +30,7 @@ public class PocketSphinx : MonoBehaviour
 	public OnSetupEvent onSetup = new OnSetupEvent();
 	public OnBeginningOfSpeechEvent onBeginningOfSpeech = new OnBeginningOfSpeechEvent();
 	public OnEndOfSpeechEvent onEndOfSpeech = new OnEndOfSpeechEvent();
-	public OnPartialResultEvent onParticalResult = new OnPartialResultEvent();
+	public OnPartialResultEvent onPartialResult = new OnPartialResultEvent();
 	public OnResultEvent onResult = new OnResultEvent();
 	public OnErrorEvent onError = new OnErrorEvent();
 	public OnTimeoutEvent onTimeout = new OnTimeoutEvent();
@@ -118,9 +118,9 @@ public class PocketSphinx : MonoBehaviour
 
 	public void OnPartialResult(string hypothesis)
 	{
-		if (onParticalResult != null)
+		if (onPartialResult != null)
 		{
-			onParticalResult.Invoke(hypothesis);
+			onPartialResult.Invoke(hypothesis);
 		}
 	}
 

@@ -207,7 +207,7 @@ public class RealtekSettingController : MonoBehaviour
             }
         });
 
-        ShowToast("正在设置");
+        ShowHUD("正在设置");
     }
 
     public void OnFrameRateOptionChanged(int option)
@@ -224,7 +224,7 @@ public class RealtekSettingController : MonoBehaviour
                 HUDError("设置失败");
             }
         });
-        ShowToast("正在设置");
+        ShowHUD("正在设置");
     }
 
     public void OnBitRateOptionChanged(int option)
@@ -241,7 +241,7 @@ public class RealtekSettingController : MonoBehaviour
                 HUDError("设置失败");
             }
         });
-        ShowToast("正在设置");
+        ShowHUD("正在设置");
     }
 
     public void OnChannelOptionChanged(int option)
@@ -263,7 +263,7 @@ public class RealtekSettingController : MonoBehaviour
         // Success is shown and the scene change is scheduled without waiting for the reply.
         // Changing the access point drops the Wi-Fi link, so the app goes to the reconnect scene
         // after 4 seconds.
-        ShowToast("设置信道成功");
+        ShowHUD("设置信道成功");
         HUDSuccess("设置信道成功");
         Invoke("LoadNotRightWifiScene", 4);
     }
@@ -275,15 +275,15 @@ public class RealtekSettingController : MonoBehaviour
             if (string.IsNullOrEmpty(error))
             {
                 Debug.Log("设置成功");
-                ShowToast("设置成功");
+                ShowHUD("设置成功");
             }
             else
             {
                 Debug.LogError(error);
-                ShowToast("设置失败");
+                ShowHUD("设置失败");
             }
         });
-        ShowToast("设置信道成功");
+        ShowHUD("设置信道成功");
         HUDSuccess("设置信道成功");
         Invoke("LoadNotRightWifiScene", 4);
     }
@@ -297,14 +297,14 @@ public class RealtekSettingController : MonoBehaviour
     /// Only one HUD is shown at a time. A new message hides the old HUD and restarts the 10-second
     /// timeout.
     /// </summary>
-    void ShowToast(string text)
+    void ShowHUD(string text)
     {
         if (hud != null)
         {
             hud.Hide();
         }
-        GameObject toast = Instantiate(hudPrefab);
-        hud = toast.GetComponent<HUD>();
+        GameObject hudObject = Instantiate(hudPrefab);
+        hud = hudObject.GetComponent<HUD>();
         hud.message = text;
         hud.Show();
 

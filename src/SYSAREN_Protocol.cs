@@ -18,7 +18,7 @@ public class SYSAREN_Protocol : MonoBehaviour
     public static int FLAG_LAND_OR_TAKE_OFF = 1 << 3;
     public static int FLAG_STOP_OR_START = 1 << 4;
 
-    private static SYSAREN_Protocol instatnce;
+    private static SYSAREN_Protocol instance;
 
     /// <summary>
     /// Not used by this class. Its FixedUpdate sends on every fixed step.
@@ -54,13 +54,13 @@ public class SYSAREN_Protocol : MonoBehaviour
     {
         get
         {
-            if (instatnce == null)
+            if (instance == null)
             {
                 GameObject go = new GameObject("SYSAREN_Protocol");
-                instatnce = go.AddComponent<SYSAREN_Protocol>();
+                instance = go.AddComponent<SYSAREN_Protocol>();
                 DontDestroyOnLoad(go);
             }
-            return instatnce;
+            return instance;
         }
     }   
 

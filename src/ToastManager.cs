@@ -10,28 +10,28 @@ public class ToastManager : MonoBehaviour {
 
 	public GameObject toastPrefab;
 
-	static ToastManager instantce;
+	static ToastManager instance;
 	bool isShown = false;
 
 	List<ToastConfig> toastConfigs= new List<ToastConfig>();
 
 	public static ToastManager Instance {
 		get {
-			return instantce;
+			return instance;
 		}
 	}
 
 	void Awake() {
 		DontDestroyOnLoad (this.gameObject);
-		instantce = this;
+		instance = this;
 	}
 
 
 	void OnEnable() {
-		NotificationCenter.Instance.AddObserver ("OnToastHide", Observer);
+		NotificationCenter.Instance.AddObserver ("OnToastHide", OnToastHide);
 	}
 
-	void Observer(string name, object data)  {
+	void OnToastHide(string name, object data)  {
 		// Any OnToastHide notification lets Update show the next queued toast.
 		isShown = false;
 	}
