@@ -19,10 +19,9 @@ public class CameraFollow : MonoBehaviour {
 
 		// The viewport round trip gives back the target's own position, so the camera starts aimed
 		// straight at it.
-		Vector3 point = new Vector3(fp.x,fp.y,fp.z);
-		Vector3 point2 = camera.ViewportToWorldPoint(point);
+		Vector3 lookPoint = camera.ViewportToWorldPoint(fp);
 
-		transform.LookAt(point2);
+		transform.LookAt(lookPoint);
 	
 	}
 
@@ -33,7 +32,6 @@ public class CameraFollow : MonoBehaviour {
 		Vector3 fp = camera.WorldToViewportPoint (following.position);
 		float deltaY = 0;
 		float deltaX = 0;
-		float deltaZ = 0;
 
 		// Vertically the drone may drift between 0.3 and 0.7 of the viewport. Only the overshoot
 		// moves the aim point, e.g. fp.y 0.8 aims at 0.6.
@@ -56,9 +54,9 @@ public class CameraFollow : MonoBehaviour {
 		// Horizontally the aim follows fp.x directly, so the camera always turns to the drone
 		// sideways.
 		Vector3 vp = new Vector3(fp.x, 0.5f + deltaY, fp.z);
-		Vector3 point2 = camera.ViewportToWorldPoint(vp);
+		Vector3 lookPoint = camera.ViewportToWorldPoint(vp);
 
-		transform.LookAt (point2);
+		transform.LookAt (lookPoint);
 
 		Vector3 cameraPosition = transform.position - following.position;
 		float distanceToFollowing = cameraPosition.magnitude;

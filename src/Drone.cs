@@ -63,7 +63,7 @@ public class Drone : MonoBehaviour {
 
 		//send signal upDown 
 
-		float upF = (float)protocol.upDown *1 / 255;
+		float upF = (float)protocol.upDown / 255;
 		// Lift ranges from 0 to twice the weight. upDown 128 gives about 1.004 times the weight,
 		// which is near hover.
 		float finalUpForce = upF * maxUpForce ;
@@ -106,8 +106,8 @@ public class Drone : MonoBehaviour {
 
 		// Heading, tilt and horizontal force are applied only while there is lift.
 		if (finalUpForce > 0) {
-			float leftRightF = ((float)protocol.leftRight  - 127) *1/ 127;
-			float forwardBackwardF  = ((float)protocol.forwardBackward - 127)*1/ 127;
+			float leftRightF = ((float)protocol.leftRight  - 127) / 127;
+			float forwardBackwardF  = ((float)protocol.forwardBackward - 127) / 127;
 
 			// When one axis dominates, a minor axis under 0.2 is zeroed so straight moves stay
 			// straight.
@@ -179,7 +179,7 @@ public class Drone : MonoBehaviour {
 	
 		// Lerp clamps the volume: a vertical impact of 1 or more plays at full volume, and
 		// negative values are silent.
-		audioHitGrassSource.volume = Mathf.Lerp(0,1,collision.relativeVelocity.y / 1);
+		audioHitGrassSource.volume = Mathf.Lerp(0,1,collision.relativeVelocity.y);
 		audioHitGrassSource.Play();
 	}
 }

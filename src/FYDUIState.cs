@@ -45,7 +45,7 @@ public class FYDUIState {
 	/// <value><c>true</c> if right hand mode; otherwise, <c>false</c>.</value>
 	public bool rightHandMode{
 		get{ 
-			return PlayerPrefs.GetInt (FYDUIState.PREF_RIGHT_HAND_MODE, 0) == 1 ? true : false;
+			return PlayerPrefs.GetInt (FYDUIState.PREF_RIGHT_HAND_MODE, 0) == 1;
 		}
 		set{ 
 			PlayerPrefs.SetInt (FYDUIState.PREF_RIGHT_HAND_MODE, value ? 1 : 0);
@@ -59,7 +59,7 @@ public class FYDUIState {
 	public bool autoSaveParamters{
 		get{ 
 			// Defaults to on when nothing has been saved yet.
-			return PlayerPrefs.GetInt (FYDUIState.PREF_AUTO_SAVE_PARAMETERS, 1) == 1 ? true : false;
+			return PlayerPrefs.GetInt (FYDUIState.PREF_AUTO_SAVE_PARAMETERS, 1) == 1;
 		}
 		set{ 
 			PlayerPrefs.SetInt (FYDUIState.PREF_AUTO_SAVE_PARAMETERS, value ? 1 : 0);
@@ -72,7 +72,7 @@ public class FYDUIState {
 	/// <value>The ele seekbar value.</value>
 	public int ELESeekbarValue{
 		get{ 
-			return PlayerPrefs.GetInt (FYDUIState.PREF_ELE_SEEKBAR_VALUE, 0);;
+			return PlayerPrefs.GetInt (FYDUIState.PREF_ELE_SEEKBAR_VALUE, 0);
 		}
 		set{ 
 			PlayerPrefs.SetInt (FYDUIState.PREF_ELE_SEEKBAR_VALUE, value);

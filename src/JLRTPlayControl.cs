@@ -212,7 +212,7 @@ public class JLRTPlayControl : MonoBehaviour {
 		if (string.IsNullOrEmpty (PlayerPrefs.GetString ("JL_VideoQuality"))) {
 			PlayerPrefs.SetString ("JL_VideoQuality", JLCommon.ARGS_RT_STREAM_OPEN_FLUENCY);
 		}
-		isVoiceOpened = PlayerPrefs.GetInt ("JL_RTSVoiceOpened", 0) == 1 ? true : false;
+		isVoiceOpened = PlayerPrefs.GetInt ("JL_RTSVoiceOpened", 0) == 1;
 		sizeMode = PlayerPrefs.GetString ("JL_SizeMode");
 		videoQuality = PlayerPrefs.GetString ("JL_VideoQuality");
 		Debug.Log ("videoQuality=" + videoQuality);
@@ -309,7 +309,6 @@ public class JLRTPlayControl : MonoBehaviour {
 		// refreshInterval even if the device delivers faster.
 		if (frameTime >= refreshInterval && isRTStreamOpened && remoteDevice.HasFrameUpdated ()) {
 			frameTime = 0;
-			int oldTextureID = videoTextureID;
 			int textureID = remoteDevice.GetRTVideoTexture ();
 			frames++;
 			// A texture ID of 0 is skipped, leaving the previous frame on screen.
@@ -389,7 +388,7 @@ public class JLRTPlayControl : MonoBehaviour {
 			lightLevel = int.Parse (message.args [5]);
 			// args[6] is divided into 1,000,000, e.g. 40000 gives 25 fps; a value of 0 throws.
 			frameRate = 1000000 / int.Parse (message.args [6]);
-			isSupportHD = message.args [7] == JLCommon.ARGS_NO_SUPPORT_720P ? false : true;
+			isSupportHD = message.args [7] != JLCommon.ARGS_NO_SUPPORT_720P;
 
 			PlayerPrefs.SetInt ("JL_SupportHD", isSupportHD ? 1 : 0);
 

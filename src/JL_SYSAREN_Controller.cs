@@ -688,11 +688,11 @@ public class JL_SYSAREN_Controller : ProtocolController {
         var list = com.GetComponentsInChildren<T>();
         foreach(var comp in list) {
             if(comp.gameObject != com.gameObject) {
-                return (T)(object)comp;
+                return comp;
             }
         }
 
-        return (T)(object)null;
+        return null;
     }
 
     public override void OnStaticHeightClick(Button button) {
@@ -711,12 +711,10 @@ public class JL_SYSAREN_Controller : ProtocolController {
         rtPlayControl.VRMode = !rtPlayControl.VRMode;
         vrMode = rtPlayControl.VRMode;
 
-		int hide = PlayerPrefs.GetInt("hide_control");
-
         if(vrMode) {
 			// With controls already hidden, the button is only disabled. Otherwise its click is
 			// invoked first to hide the controls, and then it is disabled.
-			if(hide == 1) {
+			if(isControlHide) {
 				showHideButton.interactable = false;
 			} else {
 				showHideButton.onClick.Invoke();

@@ -146,7 +146,7 @@ public class RealtekSettingController : MonoBehaviour
         // Mute
         int mute = PlayerPrefs.GetInt("Realtek_Mute", 0);
         // The stored value is inverted: 1 means muted, so the switch is off.
-        voiceSwitch.isOn = mute == 1 ? false : true;
+        voiceSwitch.isOn = mute != 1;
         voiceSwitch.onValueChanged.AddListener(delegate(bool on) {
             PlayerPrefs.SetInt("Realtek_Mute", on ? 0 : 1);
         });
@@ -371,7 +371,7 @@ public class RealtekSettingController : MonoBehaviour
         remoteDevice.StartOTAUpdate(delegate (long sent, long total) {
             // If total is zero, the float division gives NaN or infinity, and both reach the text
             // and the slider.
-            float progress = (float)sent / (float)total;
+            float progress = (float)sent / total;
             percentText.text = string.Empty + (int)(progress * 100) + "%";
             slider.value = progress;
         }, delegate (string error, string msg) {
@@ -393,7 +393,7 @@ public class RealtekSettingController : MonoBehaviour
     {
         titleText.text = "正在升级...";
         remoteDevice.Burning(delegate (long sent, long total) {
-            float progress = (float)sent / (float)total;
+            float progress = (float)sent / total;
             percentText.text = string.Empty + (int)(progress * 100) + "%";
             slider.value = progress;
         }, delegate (string error, string msg) {

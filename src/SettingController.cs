@@ -29,7 +29,7 @@ public class SettingController : MonoBehaviour {
 		videoQuality = PlayerPrefs.GetString("JL_VideoQuality");
 		saveInPhone = PlayerPrefs.GetInt("JL_SaveInPhone",1);
 		channel = PlayerPrefs.GetInt("JL_Channel",0);
-		bool isSupportHD =  PlayerPrefs.GetInt("JL_SupportHD",0) == 1 ? true:false;
+		bool isSupportHD =  PlayerPrefs.GetInt("JL_SupportHD",0) == 1;
 
 		uiState = FYDUIState.Instance;
 
@@ -66,7 +66,7 @@ public class SettingController : MonoBehaviour {
 		uiState.ELESeekbarValue = 0;
 		uiState.RUDDSeekbarValue = 0;
 
-		GameObject newHUD =  (GameObject)Instantiate(hudPrefabs);
+		GameObject newHUD =  Instantiate(hudPrefabs);
 		newHUD.GetComponent<HUD>().message =  I18n.Instance.s("Reset successful");
 		newHUD.GetComponent<HUD>().type = HUD.Type.Success;
 		newHUD.GetComponent<HUD>().Show();

@@ -74,7 +74,7 @@ public class ToastManager : MonoBehaviour {
 				// it.
 				toastConfigs.RemoveAt (0);
 
-				GameObject newToast = (GameObject)Instantiate (toastPrefab);
+				GameObject newToast = Instantiate (toastPrefab);
 				Toast toast = newToast.GetComponent<Toast> ();
 
 			newToast.GetComponentInChildren<Text> ().text = item.msg;
