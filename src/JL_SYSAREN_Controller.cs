@@ -41,7 +41,6 @@ public class JL_SYSAREN_Controller : ProtocolController {
 	private UnityAction<bool> onVerifyListener;
 	private string sphinxResult;
 	private int photoTakenCount;
-    public static string PREF_SPEED_INDEX = "jl_pref_speed_index";
     public int speedIndex {
         get {
             return uiState.speedIndex;
@@ -285,8 +284,8 @@ public class JL_SYSAREN_Controller : ProtocolController {
 
         // The stored index is set to 0 just before being read, so the speed always starts at 30%
         // whatever was saved.
-        PlayerPrefs.SetInt(PREF_SPEED_INDEX, 0);
-        speedIndex = PlayerPrefs.GetInt(PREF_SPEED_INDEX, 0);
+        PlayerPrefs.SetInt(FYDUIState.PREF_SPEED_INDEX, 0);
+        speedIndex = PlayerPrefs.GetInt(FYDUIState.PREF_SPEED_INDEX, 0);
 
         //右手模式则布局反转下坐标轴
         if (uiState.rightHandMode) {
